@@ -20,8 +20,8 @@ namespace Input
 
         public void Save(string path)
         {
-            // Errors are logged, not thrown. A null newButton makes Write throw, which can leave a
-            // partial file.
+            // Errors are logged, not thrown. A null newButton is written as empty, which Load reads
+            // back as no button.
             try
             {
                 using (FileStream file = File.Create(path))
@@ -32,7 +32,7 @@ namespace Input
                         foreach (InputRemap.RemapButton button in _buttons)
                         {
                             writer.Write(button.name);
-                            writer.Write(button.newButton);
+                            writer.Write(button.newButton ?? "");
                             writer.Write((int)button.newKey);
                         }
                     }

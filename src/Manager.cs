@@ -191,13 +191,12 @@ namespace Input
 
             instance.mouseListeners.Add(new MouseListener(callback, layer, prio));
             // Kept sorted by ascending Prio, so a lower Prio gets the first chance to claim a
-            // Down. The subtraction can overflow when the Prio values are far apart, e.g.
-            // int.MinValue against 1.
+            // Down.
             instance.mouseListeners.Sort
             (
                 delegate(MouseListener a, MouseListener b)
                 {
-                    return a.Prio - b.Prio;
+                    return a.Prio.CompareTo(b.Prio);
                 }
             );
         }
