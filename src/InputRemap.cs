@@ -14,7 +14,7 @@ namespace Input
             public KeyCode newKey;
             public string newButton;
         }
-        [SerializeField]
+        [System.Serializable]
         public class RemapName
         {
             public string name;

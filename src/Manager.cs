@@ -522,9 +522,12 @@ namespace Input
             for (int i = 0; i < bufferedMouseEvents.Count; ++i)
             {
                 MouseEvent ev = bufferedMouseEvents[i];
-                for (int j = 0; j < mouseListeners.Count; ++j)
+                // A copy, so a callback that binds or unbinds does not shift the listeners that
+                // are still to get this event.
+                MouseListener[] currentListeners = mouseListeners.ToArray();
+                for (int j = 0; j < currentListeners.Length; ++j)
                 {
-                    MouseListener listener = mouseListeners[j];
+                    MouseListener listener = currentListeners[j];
 
                     if ((listener.Layer & CurrentLayer) != 0)
                     {

@@ -97,6 +97,9 @@ namespace InputTests
             LoadScene();
             List<string> got = new List<string>();
             Manager.BindMouse((mode, p) => { got.Add(mode + " " + p.x + "," + p.y); return true; }, Layer.All, 0);
+            MouseInputCallback once = null;
+            once = (mode, p) => { Manager.UnbindMouse(once); return false; };
+            Manager.BindMouse(once, Layer.All, -1);
 
             UInput.mousePosition = new Vector3(10, 20, 0);
             UInput.SetFrame(leftMouseButton: true);

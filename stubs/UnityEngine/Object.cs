@@ -116,14 +116,21 @@ namespace UnityEngine
 
     /// <summary>
     /// Host side: writes a serialized field by name, as the engine's deserialiser does when it
-    /// loads a scene or an asset.
+    /// loads a scene or an asset. As in the engine, a field whose class (or array element class) is
+    /// not marked [Serializable] is not deserialized and keeps its value.
     /// </summary>
     public static class Serialization
     {
         public static void Set(object target, string field, object value)
         {
-            target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
-                .SetValue(target, value);
+            FieldInfo info = target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+            Type type = info.FieldType.IsArray ? info.FieldType.GetElementType() : info.FieldType;
+            if (type.IsClass && type != typeof(string) && !typeof(Object).IsAssignableFrom(type)
+                && !type.IsDefined(typeof(SerializableAttribute), false))
+            {
+                return;
+            }
+            info.SetValue(target, value);
         }
     }
 }
