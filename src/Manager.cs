@@ -121,8 +121,7 @@ namespace Input
         /// <param name="callback">The callback that gets invoked once the input occurs.</param>
         public static void Bind(string inputName, InputCallback callback)
         {
-            Layer layer = Layer.All;
-            Bind(inputName, callback, layer);
+            Bind(inputName, callback, Layer.All);
         }
 
         /// <summary>
@@ -151,8 +150,7 @@ namespace Input
 
         public static void BindMovement(MovementInputCallback callback)
         {
-            Layer layer = Layer.All;
-            BindMovement(callback, layer);
+            BindMovement(callback, Layer.All);
         }
 
         public static void BindMovement(MovementInputCallback callback, Layer layer)
