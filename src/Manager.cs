@@ -536,7 +536,7 @@ namespace Input
                         // false passes it on.
                         if (ev.Event == MouseMode.Down)
                         {
-                            if (!callback(ev.Event, ev.P))
+                            if (!callback(ev.Event, ev.Position))
                             {
                                 continue;
                             }
@@ -552,7 +552,7 @@ namespace Input
                             {
                                 listener.CurrentTouchId = -1;
                             }
-                            callback(ev.Event, ev.P);
+                            callback(ev.Event, ev.Position);
                         }
                     }
                     else
@@ -609,13 +609,13 @@ namespace Input
         private struct MouseEvent
         {
             public MouseMode Event;
-            public Vector2 P;
+            public Vector2 Position;
             public int TouchId;
 
-            public MouseEvent(MouseMode inputEvent, Vector2 P, int touchId)
+            public MouseEvent(MouseMode inputEvent, Vector2 position, int touchId)
             {
                 Event = inputEvent;
-                this.P = P;
+                Position = position;
                 TouchId = touchId;
             }
         }
